@@ -1,0 +1,14 @@
+namespace Common;
+
+/// <summary>
+/// Settings model; every member is a settable property so a serializer can fill it, and nothing
+/// here checks for null or empty values.
+/// </summary>
+public class ConfigGeneral
+{
+    public string VideoLocation { get; set; }
+    public string VideoPath { get; set; }
+    public string PlaylistPath { get; set; }
+    public string[] ExternalStorages { get; set; }
+    public string ServerUrl { get; set; }
+}
