@@ -8,6 +8,6 @@ namespace Common;
 [ExportTsEnum]
 public enum OverlayType
 {
-    Image = 0,
-    Video = 1,
+    IMAGE = 0,
+    VIDEO = 1,
 }
