@@ -37,7 +37,7 @@ namespace Shared
         /// </summary>
         /// <param name="dt">A target</param>
         /// <returns>Resulting timestamp</returns>
-        public static long ToUnixTime(this DateTime dt) => (int)(dt - DateTime.UnixEpoch).TotalSeconds;
+        public static long ToUnixTime(this DateTime dt) => (long)(dt - DateTime.UnixEpoch).TotalSeconds;
 
         /// <summary>
         /// Converts UNIX timestamp to a DateTime
@@ -161,7 +161,7 @@ namespace Shared
         /// <returns>Rounded DateTime</returns>
         public static DateTime Round(this DateTime dateTime, TimeSpan accuracy)
         {
-            var halfIntervalTicks = ((dateTime.Ticks + (accuracy.Ticks / 2) + 1) / accuracy.Ticks);
+            var halfIntervalTicks = ((dateTime.Ticks + (accuracy.Ticks / 2)) / accuracy.Ticks);
             return new DateTime(halfIntervalTicks * accuracy.Ticks, dateTime.Kind);
         }
 

@@ -86,8 +86,7 @@ public sealed class DynamicTaskWhenAll<TResult>
                         {
                             Done = true,
                             Count = 0,
-                            Results = ImmutableList<TResult?>.Empty,
-                            Exceptions = x.Exceptions.Enqueue(ex),
+                                Exceptions = x.Exceptions.Enqueue(ex),
                         };
                     }
 
@@ -99,7 +98,6 @@ public sealed class DynamicTaskWhenAll<TResult>
                     return x with
                     {
                         Count = x.Count - 1,
-                        Results = ImmutableList<TResult?>.Empty,
                         Exceptions = x.Exceptions.Enqueue(ex),
                     };
                 });

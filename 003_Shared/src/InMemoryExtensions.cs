@@ -33,7 +33,7 @@ namespace Shared
 
             public long Length => throw new NotImplementedException();
 
-            public string PhysicalPath => throw new NotImplementedException();
+            public string? PhysicalPath => null;
 
             public string Name => throw new NotImplementedException();
 

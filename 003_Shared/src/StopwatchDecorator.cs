@@ -11,7 +11,11 @@ namespace Shared
         private readonly Stopwatch _stopwatch = Stopwatch.StartNew();
         private TimeSpan lastMark = TimeSpan.Zero;
 
-        public void Restart() => _stopwatch.Restart();
+        public void Restart()
+        {
+            _stopwatch.Restart();
+            lastMark = TimeSpan.Zero;
+        }
 
         /// <summary>
         /// Measures the time elapsed since last call

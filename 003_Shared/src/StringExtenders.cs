@@ -33,8 +33,8 @@ namespace Shared
             return s.Length < length ? s : s[..length] + suffix;
         }
 
-        private static readonly Regex rxRGB = new(@"^(\S{2})(\S{2})(\S{2})$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
-        private static readonly Regex rxRGBA = new(@"^(\S{2})(\S{2})(\S{2})(\S{2})$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        private static readonly Regex rxRGB = new(@"^([0-9a-f]{2})([0-9a-f]{2})([0-9a-f]{2})$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        private static readonly Regex rxRGBA = new(@"^([0-9a-f]{2})([0-9a-f]{2})([0-9a-f]{2})([0-9a-f]{2})$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         /// <summary>
         /// Parses HTML color in #RGBA or #RGB format 
