@@ -84,12 +84,12 @@ public partial class OverlayWindow : Window
         timerForward.Tick += timerForward_Tick;
         timerBack.Tick += timerBack_Tick;
 
-        // The status line is refreshed about once a second by pinging a fixed public address.
+        // The status line is refreshed about once a second by pinging the address from the settings.
         dispatcherTimer.Tick += async (_, _) =>
         {
             using Ping ping = new Ping();
 
-            PingReply reply = await ping.SendPingAsync(System.Net.IPAddress.Parse("8.8.8.8"));
+            PingReply reply = await ping.SendPingAsync(System.Net.IPAddress.Parse(config.PingAddress));
 
             await Dispatcher.UIThread.InvokeAsync(() =>
                 viewModel.InternetStatus = "Internet: " + (reply.Status == IPStatus.Success
@@ -241,10 +241,11 @@ public partial class OverlayWindow : Window
 
     private void inputElement_OnKeyDown( object? sender, Avalonia.Input.KeyEventArgs e )
     {
-        // Q quits, F4 quits only with Alt held, and W, 1–4 and A/S/D/F run the same handlers as
-        // the flyout buttons.
+        // Q and 1 quit, F4 quits only with Alt held, and W/2, A/3, S/4, D/5 and F/6 run the same
+        // handlers as the flyout buttons, as their labels say.
         switch (e.Key)
         {
+            case Avalonia.Input.Key.D1:
             case Avalonia.Input.Key.Q:
                 // Kill ends the process at once, with no shutdown or cleanup.
                 Process.GetCurrentProcess().Kill();
@@ -255,22 +256,23 @@ public partial class OverlayWindow : Window
 
                 break; // <ALT> + <F4> is 'QUIT' shortcut
 
+            case Avalonia.Input.Key.D2:
             case Avalonia.Input.Key.W:
                 btnSOUND_MIXER_Click(sender, e);
                 break;
-            case Avalonia.Input.Key.D1:
+            case Avalonia.Input.Key.D3:
             case Avalonia.Input.Key.A:
                 btnDISPLAY_LANDSCAPE_Click(sender, e);
                 break;
-            case Avalonia.Input.Key.D2:
+            case Avalonia.Input.Key.D4:
             case Avalonia.Input.Key.S:
                 btnDISPLAY_PORTRAIT_Click(sender, e);
                 break;
-            case Avalonia.Input.Key.D3:
+            case Avalonia.Input.Key.D5:
             case Avalonia.Input.Key.D:
                 btnDISPLAY_LANDSCAPE_INV_Click(sender, e);
                 break;
-            case Avalonia.Input.Key.D4:
+            case Avalonia.Input.Key.D6:
             case Avalonia.Input.Key.F:
                 btnDISPLAY_PORTRAIT_INV_Click(sender, e);
                 break;

@@ -11,4 +11,8 @@ public class ConfigGeneral
     public string PlaylistPath { get; set; }
     public string[] ExternalStorages { get; set; }
     public string ServerUrl { get; set; }
+    /// <summary>
+    /// The address the internet-status line pings.
+    /// </summary>
+    public string PingAddress { get; set; } = "8.8.8.8";
 }

@@ -1,0 +1,11 @@
+using User.Interfaces.Models;
+
+namespace User.Interfaces;
+
+/// <summary>
+/// The overlays the playlist items can attach, read anew on each Load.
+/// </summary>
+public interface IOverlaysRepository
+{
+    SOverlays Load();
+}
