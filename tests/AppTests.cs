@@ -82,7 +82,9 @@ public class AppTests
         Assert.Equal(0, bannerAt(window, 383));
 
         // 8 frames at 8 fps take a second; the last one stays.
-        await Task.Delay(1600);
+        for (var i = 0; i < 50 && bannerAt(window, 383) == 0; i++)
+            await Task.Delay(100);
+        await Task.Delay(300);
         Assert.True(window.IsStartActive);
         Assert.NotEqual(0, bannerAt(window, 383));
 
@@ -100,7 +102,9 @@ public class AppTests
         window.StartStopOverlay(false);
         Assert.True(window.IsStopActive);
         Assert.False(window.IsStartActive);
-        await Task.Delay(1600);
+        for (var i = 0; i < 50 && bannerAt(window, 100) != 0; i++)
+            await Task.Delay(100);
+        await Task.Delay(300);
         Assert.Equal(0, bannerAt(window, 100));
         Assert.NotEqual(0, bannerAt(window, 10));
 

@@ -19,7 +19,6 @@ public class CommonTests
     {
         var message = new ScreenChangeStateMessage("a", true, 12.34, null, 50, OverlayType.VIDEO, true, false);
 
-        Assert.Equal("[a] True, CurrentTime=12.3 sec, Duration= sec",
-            message.ToString().Replace(',', ',').Replace("12,3", "12.3"));
+        Assert.Equal("[a] True, CurrentTime=12.3 sec, Duration= sec", message.ToString());
     }
 }
