@@ -86,7 +86,7 @@ public sealed class DynamicTaskWhenAll<TResult>
                         {
                             Done = true,
                             Count = 0,
-                                Exceptions = x.Exceptions.Enqueue(ex),
+                            Exceptions = x.Exceptions.Enqueue(ex),
                         };
                     }
 

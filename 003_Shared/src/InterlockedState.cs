@@ -7,7 +7,7 @@ public static class InterlockedState
     /// another thread changed it first. transform may run several times. Returns the state this
     /// call stored.
     /// </summary>
-    public static T Apply<T>(ref T state, Func<T, T> transform) where T : class
+    public static T Apply<T>(ref T state, Func<T, T> transform) where T : class?
     {
         while (true)
         {

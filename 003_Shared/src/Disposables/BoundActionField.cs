@@ -59,20 +59,9 @@ namespace Shared.Disposables
         {
             ArgumentNullException.ThrowIfNull(contextUpdater);
 
-            while (true)
-            {
-                var contentsToUpdate = Interlocked.CompareExchange(ref contents, null, null);
-
-                // The action was taken, so there is no context left to update.
-                if (contentsToUpdate is null)
-                    return false;
-
-                var updatedContents = new BoundAction(contentsToUpdate.Action, contextUpdater(contentsToUpdate.Context));
-
-                // Publishes only if the field still holds the snapshot; otherwise retries.
-                if (ReferenceEquals(Interlocked.CompareExchange(ref contents, updatedContents, contentsToUpdate), contentsToUpdate))
-                    return true;
-            }
+            // An empty field stays empty: the action was taken, so there is no context to update.
+            return InterlockedState.Apply(ref contents,
+                current => current is null ? null : new BoundAction(current.Action, contextUpdater(current.Context))) is not null;
         }
 
         private sealed record BoundAction(Action<T> Action, T Context) : IBoundAction
