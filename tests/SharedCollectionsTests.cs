@@ -60,6 +60,10 @@ public class SharedCollectionsTests
         Assert.Equal(2, a.Count);
         Assert.Equal(20, a.MergeToNew(b, DictionaryExtenders.MergeMode.Replace)["y"]);
 
+        // The copy keeps the target's comparer: "KEY" is the existing "Key", not a new entry.
+        var ignoringCase = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase) { ["Key"] = 1 };
+        Assert.Equal(1, Assert.Single(ignoringCase.MergeToNew(new Dictionary<string, int> { ["KEY"] = 2 })).Value);
+
         a.MergeFrom(b);
         Assert.Equal(new[] { "x", "y", "z" }, a.Keys.Order());
 

@@ -172,6 +172,9 @@ public class SharedMiscTests
         // One degree along the equator on WGS84 is about 111.32 km.
         Assert.InRange(origin.DistanceTo(east), 111_310, 111_330);
         Assert.Equal(0, origin.DistanceTo(new GeoPoint(0, 0)));
+
+        // Equal within the tolerance across a micro-degree boundary: one hash bucket.
+        Assert.Contains(new GeoPoint(0.0000010001, 0), new HashSet<GeoPoint> { new GeoPoint(0.0000009999, 0) });
         Assert.Equal(90, origin.AngleTo(east), 6);
         Assert.Equal(0, origin.AngleTo(north), 6);
         Assert.Equal(270, east.AngleTo(origin), 6);

@@ -283,18 +283,20 @@ namespace Shared
         /// </summary>
         /// <param name="timeZone">Target</param>
         /// <param name="onDate">Date to get offset from. NULL = DateTime.UtcNow</param>
-        /// <returns>-5, +6, etc</returns>
+        /// <returns>-5, +6, +5:30, etc</returns>
         public static string FormatUTCOffset(this TimeZoneInfo timeZone, DateTime? onDate = null)
         {
             ArgumentNullException.ThrowIfNull(timeZone);
-            var hrs = (int)timeZone.GetUtcOffset(onDate ?? DateTime.UtcNow).TotalMinutes / 60;
-            if (hrs == 0)
+            var minutes = (int)timeZone.GetUtcOffset(onDate ?? DateTime.UtcNow).TotalMinutes;
+            var hrs = minutes / 60;
+            var mins = minutes % 60 == 0 ? "" : $":{Math.Abs(minutes % 60):00}";
+            if (minutes == 0)
                 return "UTC";
 
-            if (hrs > 0)
-                return "UTC+" + hrs;
+            if (minutes > 0)
+                return "UTC+" + hrs + mins;
 
-            return "UTC" + hrs;
+            return "UTC-" + Math.Abs(hrs) + mins;
         }
 
         /// <summary>

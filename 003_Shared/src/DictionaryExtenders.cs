@@ -87,7 +87,7 @@ namespace Shared
             ArgumentNullException.ThrowIfNull(target);
             ArgumentNullException.ThrowIfNull(source);
 
-            return new Dictionary<K, V>(target).MergeFrom(source, mode);
+            return new Dictionary<K, V>(target, target.Comparer).MergeFrom(source, mode);
         }
 
         /// <summary>

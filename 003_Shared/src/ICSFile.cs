@@ -64,7 +64,7 @@ namespace Shared {
             tr.AppendLine("UID:"+Guid.NewGuid().ToString()+dt.ToString("yyyyMMddTHHmm00"));
             // DTSTAMP and the UID suffix both come from the single UtcNow read above, so they
             // carry the same minute; seconds are always written as 00.
-            tr.AppendLine("DTSTAMP:"+dt.ToString("yyyyMMddTHHmm00"));
+            tr.AppendLine("DTSTAMP:"+dt.ToString("yyyyMMddTHHmm00")+"Z");
             // Start and end are written as local wall-clock times tagged with the zone id. With
             // fromUTC 14:30 and a zone at UTC+02:00, DTSTART shows 1630. ConvertTimeFromUtc
             // expects a UTC or unspecified Kind.

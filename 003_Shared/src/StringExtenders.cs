@@ -30,7 +30,7 @@ namespace Shared
 		public static string TrimToLength(this string s, int length, string suffix = "...")
         {
             ArgumentNullException.ThrowIfNull(s);
-            return s.Length < length ? s : s[..length] + suffix;
+            return s.Length <= length ? s : s[..length] + suffix;
         }
 
         private static readonly Regex rxRGB = new(@"^([0-9a-f]{2})([0-9a-f]{2})([0-9a-f]{2})$", RegexOptions.Compiled | RegexOptions.IgnoreCase);

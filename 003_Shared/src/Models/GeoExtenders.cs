@@ -54,9 +54,9 @@ namespace Shared.Models
             var cosC = syn[0] + Math.Cos(from.Lat * D2R_1) * cosB2 * syn[1];
 
             // cosC is a haversine and must lie in [0,1]. Rounding outside that range would make
-            // Sqrt or Asin return NaN, so the method returns 0 instead.
+            // Sqrt or Asin return NaN, so it is clamped to the nearer end (antipodes give 1).
             if (cosC < 0 || cosC > 1)
-                return 0;
+                cosC = cosC < 0 ? 0 : 1;
 
             // Central angle in radians. Example: cosC = 0.5 gives 2*asin(0.7071) = pi/2.
             double t = 2.0 * Math.Asin(Math.Sqrt(cosC));

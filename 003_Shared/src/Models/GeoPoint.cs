@@ -53,8 +53,11 @@ namespace Shared.Models
         //*************
         // Overrides
         //*************
-        public override int GetHashCode() =>
-            (int)(Lat * 1000000) ^ (int)(Lng * 1000000);
+        /// <summary>
+        /// Equal points may lie on both sides of any rounding boundary of the coordinates, so all
+        /// points share one hash code and hashed collections decide by Equals.
+        /// </summary>
+        public override int GetHashCode() => 0;
 
         /// <summary>
         /// Equality is IsSame, within EPS on both axes, not exact comparison.
