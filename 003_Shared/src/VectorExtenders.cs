@@ -16,18 +16,15 @@ namespace Shared
         /// <returns>Sorted vector</returns>
         public static Vector64<ushort> Sort(this Vector64<ushort> x, bool asc = true)
         {
-            ushort x1 = x[0], x2 = x[1], x3 = x[2], x0, x4 = x[3], x5, x6;
-            x6 = x3;
-            x5 = x2;
-            x0 = x1;
+            ushort a = x[0], b = x[1], c = x[2], d = x[3];
             
-            if (x0 > x5) { ushort tmp = x5; x5 = x0; x0 = tmp; }
-            if (x6 > x4) { ushort tmp = x4; x4 = x6; x6 = tmp; }
-            if (x0 > x6) { ushort tmp = x6; x6 = x0; x0 = tmp; }
-            if (x5 > x4) { ushort tmp = x4; x4 = x5; x5 = tmp; }
-            if (x5 > x6) { ushort tmp = x6; x6 = x5; x5 = tmp; }
+            if (a > b) { ushort tmp = b; b = a; a = tmp; }
+            if (c > d) { ushort tmp = d; d = c; c = tmp; }
+            if (a > c) { ushort tmp = c; c = a; a = tmp; }
+            if (b > d) { ushort tmp = d; d = b; b = tmp; }
+            if (b > c) { ushort tmp = c; c = b; b = tmp; }
 
-            return asc ? Vector64.Create(x0, x5, x6, x4) : Vector64.Create(x4, x6, x5, x0);
+            return asc ? Vector64.Create(a, b, c, d) : Vector64.Create(d, c, b, a);
         }
 
         /// <summary>
@@ -38,18 +35,15 @@ namespace Shared
         /// <returns>Sorted vector</returns>
         public static Vector64<short> Sort(this Vector64<short> x, bool asc = true)
         {
-            short x1 = x[0], x2 = x[1], x3 = x[2], x0, x4 = x[3], x5, x6;
-            x6 = x3;
-            x5 = x2;
-            x0 = x1;
+            short a = x[0], b = x[1], c = x[2], d = x[3];
 
-            if (x0 > x5) { var tmp = x5; x5 = x0; x0 = tmp; }
-            if (x6 > x4) { var tmp = x4; x4 = x6; x6 = tmp; }
-            if (x0 > x6) { var tmp = x6; x6 = x0; x0 = tmp; }
-            if (x5 > x4) { var tmp = x4; x4 = x5; x5 = tmp; }
-            if (x5 > x6) { var tmp = x6; x6 = x5; x5 = tmp; }
+            if (a > b) { var tmp = b; b = a; a = tmp; }
+            if (c > d) { var tmp = d; d = c; c = tmp; }
+            if (a > c) { var tmp = c; c = a; a = tmp; }
+            if (b > d) { var tmp = d; d = b; b = tmp; }
+            if (b > c) { var tmp = c; c = b; b = tmp; }
 
-            return asc ? Vector64.Create(x0, x5, x6, x4) : Vector64.Create(x4, x6, x5, x0);
+            return asc ? Vector64.Create(a, b, c, d) : Vector64.Create(d, c, b, a);
         }
 
         /// <summary>
@@ -60,18 +54,15 @@ namespace Shared
         /// <returns>Sorted vector</returns>
         public static Vector128<int> Sort(this Vector128<int> x, bool asc = true)
         {
-            int x1 = x[0], x2 = x[1], x3 = x[2], x0, x4 = x[3], x5, x6;
-            x6 = x3;
-            x5 = x2;
-            x0 = x1;
+            int a = x[0], b = x[1], c = x[2], d = x[3];
 
-            if (x0 > x5) { var tmp = x5; x5 = x0; x0 = tmp; }
-            if (x6 > x4) { var tmp = x4; x4 = x6; x6 = tmp; }
-            if (x0 > x6) { var tmp = x6; x6 = x0; x0 = tmp; }
-            if (x5 > x4) { var tmp = x4; x4 = x5; x5 = tmp; }
-            if (x5 > x6) { var tmp = x6; x6 = x5; x5 = tmp; }
+            if (a > b) { var tmp = b; b = a; a = tmp; }
+            if (c > d) { var tmp = d; d = c; c = tmp; }
+            if (a > c) { var tmp = c; c = a; a = tmp; }
+            if (b > d) { var tmp = d; d = b; b = tmp; }
+            if (b > c) { var tmp = c; c = b; b = tmp; }
 
-            return asc ? Vector128.Create(x0, x5, x6, x4) : Vector128.Create(x4, x6, x5, x0);
+            return asc ? Vector128.Create(a, b, c, d) : Vector128.Create(d, c, b, a);
         }
 
         /// <summary>
@@ -82,18 +73,15 @@ namespace Shared
         /// <returns>Sorted vector</returns>
         public static Vector128<uint> Sort(this Vector128<uint> x, bool asc = true)
         {
-            uint x1 = x[0], x2 = x[1], x3 = x[2], x0, x4 = x[3], x5, x6;
-            x6 = x3;
-            x5 = x2;
-            x0 = x1;
+            uint a = x[0], b = x[1], c = x[2], d = x[3];
 
-            if (x0 > x5) { var tmp = x5; x5 = x0; x0 = tmp; }
-            if (x6 > x4) { var tmp = x4; x4 = x6; x6 = tmp; }
-            if (x0 > x6) { var tmp = x6; x6 = x0; x0 = tmp; }
-            if (x5 > x4) { var tmp = x4; x4 = x5; x5 = tmp; }
-            if (x5 > x6) { var tmp = x6; x6 = x5; x5 = tmp; }
+            if (a > b) { var tmp = b; b = a; a = tmp; }
+            if (c > d) { var tmp = d; d = c; c = tmp; }
+            if (a > c) { var tmp = c; c = a; a = tmp; }
+            if (b > d) { var tmp = d; d = b; b = tmp; }
+            if (b > c) { var tmp = c; c = b; b = tmp; }
 
-            return asc ? Vector128.Create(x0, x5, x6, x4) : Vector128.Create(x4, x6, x5, x0);
+            return asc ? Vector128.Create(a, b, c, d) : Vector128.Create(d, c, b, a);
         }
 
         /// <summary>
@@ -104,18 +92,15 @@ namespace Shared
         /// <returns>Sorted vector</returns>
         public static Vector128<float> Sort(this Vector128<float> x, bool asc = true)
         {
-            float x1 = x[0], x2 = x[1], x3 = x[2], x0, x4 = x[3], x5, x6;
-            x6 = x3;
-            x5 = x2;
-            x0 = x1;
+            float a = x[0], b = x[1], c = x[2], d = x[3];
 
-            if (x0 > x5) { var tmp = x5; x5 = x0; x0 = tmp; }
-            if (x6 > x4) { var tmp = x4; x4 = x6; x6 = tmp; }
-            if (x0 > x6) { var tmp = x6; x6 = x0; x0 = tmp; }
-            if (x5 > x4) { var tmp = x4; x4 = x5; x5 = tmp; }
-            if (x5 > x6) { var tmp = x6; x6 = x5; x5 = tmp; }
+            if (a > b) { var tmp = b; b = a; a = tmp; }
+            if (c > d) { var tmp = d; d = c; c = tmp; }
+            if (a > c) { var tmp = c; c = a; a = tmp; }
+            if (b > d) { var tmp = d; d = b; b = tmp; }
+            if (b > c) { var tmp = c; c = b; b = tmp; }
 
-            return asc ? Vector128.Create(x0, x5, x6, x4) : Vector128.Create(x4, x6, x5, x0);
+            return asc ? Vector128.Create(a, b, c, d) : Vector128.Create(d, c, b, a);
         }
 
         /// <summary>
@@ -126,18 +111,15 @@ namespace Shared
         /// <returns>Sorted vector</returns>
         public static Vector256<double> Sort(this Vector256<double> x, bool asc = true)
         {
-            double x1 = x[0], x2 = x[1], x3 = x[2], x0, x4 = x[3], x5, x6;
-            x6 = x3;
-            x5 = x2;
-            x0 = x1;
+            double a = x[0], b = x[1], c = x[2], d = x[3];
 
-            if (x0 > x5) { var tmp = x5; x5 = x0; x0 = tmp; }
-            if (x6 > x4) { var tmp = x4; x4 = x6; x6 = tmp; }
-            if (x0 > x6) { var tmp = x6; x6 = x0; x0 = tmp; }
-            if (x5 > x4) { var tmp = x4; x4 = x5; x5 = tmp; }
-            if (x5 > x6) { var tmp = x6; x6 = x5; x5 = tmp; }
+            if (a > b) { var tmp = b; b = a; a = tmp; }
+            if (c > d) { var tmp = d; d = c; c = tmp; }
+            if (a > c) { var tmp = c; c = a; a = tmp; }
+            if (b > d) { var tmp = d; d = b; b = tmp; }
+            if (b > c) { var tmp = c; c = b; b = tmp; }
 
-            return asc ? Vector256.Create(x0, x5, x6, x4) : Vector256.Create(x4, x6, x5, x0);
+            return asc ? Vector256.Create(a, b, c, d) : Vector256.Create(d, c, b, a);
         }
 
         /// <summary>
@@ -148,18 +130,15 @@ namespace Shared
         /// <returns>Sorted vector</returns>
         public static Vector256<long> Sort(this Vector256<long> x, bool asc = true)
         {
-            long x1 = x[0], x2 = x[1], x3 = x[2], x0, x4 = x[3], x5, x6;
-            x6 = x3;
-            x5 = x2;
-            x0 = x1;
+            long a = x[0], b = x[1], c = x[2], d = x[3];
 
-            if (x0 > x5) { var tmp = x5; x5 = x0; x0 = tmp; }
-            if (x6 > x4) { var tmp = x4; x4 = x6; x6 = tmp; }
-            if (x0 > x6) { var tmp = x6; x6 = x0; x0 = tmp; }
-            if (x5 > x4) { var tmp = x4; x4 = x5; x5 = tmp; }
-            if (x5 > x6) { var tmp = x6; x6 = x5; x5 = tmp; }
+            if (a > b) { var tmp = b; b = a; a = tmp; }
+            if (c > d) { var tmp = d; d = c; c = tmp; }
+            if (a > c) { var tmp = c; c = a; a = tmp; }
+            if (b > d) { var tmp = d; d = b; b = tmp; }
+            if (b > c) { var tmp = c; c = b; b = tmp; }
 
-            return asc ? Vector256.Create(x0, x5, x6, x4) : Vector256.Create(x4, x6, x5, x0);
+            return asc ? Vector256.Create(a, b, c, d) : Vector256.Create(d, c, b, a);
         }
 
         /// <summary>
@@ -170,18 +149,15 @@ namespace Shared
         /// <returns>Sorted vector</returns>
         public static Vector256<ulong> Sort(this Vector256<ulong> x, bool asc = true)
         {
-            ulong x1 = x[0], x2 = x[1], x3 = x[2], x0, x4 = x[3], x5, x6;
-            x6 = x3;
-            x5 = x2;
-            x0 = x1;
+            ulong a = x[0], b = x[1], c = x[2], d = x[3];
 
-            if (x0 > x5) { var tmp = x5; x5 = x0; x0 = tmp; }
-            if (x6 > x4) { var tmp = x4; x4 = x6; x6 = tmp; }
-            if (x0 > x6) { var tmp = x6; x6 = x0; x0 = tmp; }
-            if (x5 > x4) { var tmp = x4; x4 = x5; x5 = tmp; }
-            if (x5 > x6) { var tmp = x6; x6 = x5; x5 = tmp; }
+            if (a > b) { var tmp = b; b = a; a = tmp; }
+            if (c > d) { var tmp = d; d = c; c = tmp; }
+            if (a > c) { var tmp = c; c = a; a = tmp; }
+            if (b > d) { var tmp = d; d = b; b = tmp; }
+            if (b > c) { var tmp = c; c = b; b = tmp; }
 
-            return asc ? Vector256.Create(x0, x5, x6, x4) : Vector256.Create(x4, x6, x5, x0);
+            return asc ? Vector256.Create(a, b, c, d) : Vector256.Create(d, c, b, a);
         }
     }
 }
