@@ -159,10 +159,10 @@ namespace Shared.Models
             // BEYOND and is ignored.
             for (; j < len; j++, p1++)
             {
-                var p1_p0 = points[p1 % len];
+                var next = points[p1 % len];
 
                 edgeTypeEnum edgeType = pnt
-                    .edgeType(points[j], p1_p0);
+                    .edgeType(points[j], next);
 
                 switch (edgeType)
                 {
@@ -309,7 +309,7 @@ namespace Shared.Models
         /// Tests the line against every ring edge, including last to first, and stops at the first
         /// hit. An empty array gives false.
         /// </summary>
-        public static bool Intersect(this GeoLine pnt, GeoPoint[] points)
+        public static bool Intersect(this GeoLine line, GeoPoint[] points)
         {
             int j = 0;
             int p1 = 1;
@@ -317,7 +317,7 @@ namespace Shared.Models
 
             while (j < len)
             {
-                if (pnt.Intersect(
+                if (line.Intersect(
                     new GeoLine(points[j], points[p1 % len])))
                     return true;
 
@@ -412,28 +412,27 @@ namespace Shared.Models
         /// </summary>
         public static double BearerTo(this GeoPoint p1, GeoPoint p2)
         {
-            (double P1Lat, double P1Lng) = Math.SinCos(p1.Lat * D2R_1);
+            (double sinLat1, double cosLat1) = Math.SinCos(p1.Lat * D2R_1);
 
-            (double P2Lat, double P2Lng) = Math.SinCos(p2.Lat * D2R_1);
+            (double sinLat2, double cosLat2) = Math.SinCos(p2.Lat * D2R_1);
 
-            var Lng = (p2.Lng - p1.Lng) * D2R_1;
+            var dLng = (p2.Lng - p1.Lng) * D2R_1;
 
-            (double Y, double X) = Math.SinCos(Lng);
+            (double sinDLng, double cosDLng) = Math.SinCos(dLng);
 
-            // P1Lat and P2Lat hold sines and P1Lng and P2Lng cosines of the latitudes; Y and X are
-            // the sine and cosine of dLng. z and t are the x and y of the bearing.
-            var z = P1Lng * P2Lat - P1Lat * P2Lng * X;
-            var t = Y * P2Lng;
+            // z and t are the x and y of the bearing.
+            var z = cosLat1 * sinLat2 - sinLat1 * cosLat2 * cosDLng;
+            var t = sinDLng * cosLat2;
 
             // Atan covers only plus or minus 90, so z < 0 adds 180 to reach the other half-plane.
-            // lat is the bearing negated.
-            var lat = Math.Atan(-t / z) * R2D_1;
+            // negatedBearing is the bearing negated, in degrees.
+            var negatedBearing = Math.Atan(-t / z) * R2D_1;
 
-            if (z < 0) lat += 180;
+            if (z < 0) negatedBearing += 180;
 
             // Folds into [-180,180), then negates back to clockwise and converts to radians.
-            var d = (lat + 180) % 360 - 180;
-            d = -(d * (Math.PI / 180));
+            var d = (negatedBearing + 180) % 360 - 180;
+            d = -(d * D2R_1);
 
             // Floor-based wrap handles a negative d, giving [0, 2pi) before conversion to degrees.
             // Example: d = -pi/2 gives 3pi/2, which is 270.
