@@ -161,8 +161,8 @@ namespace Shared
         /// <returns>Rounded DateTime</returns>
         public static DateTime Round(this DateTime dateTime, TimeSpan accuracy)
         {
-            var halfIntervalTicks = ((dateTime.Ticks + (accuracy.Ticks / 2)) / accuracy.Ticks);
-            return new DateTime(halfIntervalTicks * accuracy.Ticks, dateTime.Kind);
+            var intervals = (dateTime.Ticks + accuracy.Ticks / 2) / accuracy.Ticks;
+            return new DateTime(intervals * accuracy.Ticks, dateTime.Kind);
         }
 
         /// <summary>
@@ -173,8 +173,8 @@ namespace Shared
         /// <returns>Ceiling DateTime</returns>
         public static DateTime Ceil(this DateTime dateTime, TimeSpan accuracy)
         {
-            long mod = (dateTime.Ticks + accuracy.Ticks - 1) / accuracy.Ticks;
-            return new DateTime(mod * accuracy.Ticks, dateTime.Kind);
+            long intervals = (dateTime.Ticks + accuracy.Ticks - 1) / accuracy.Ticks;
+            return new DateTime(intervals * accuracy.Ticks, dateTime.Kind);
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ public sealed class DynamicTaskWhenAll<TResult>
         if (task is null) throw new ArgumentNullException(nameof(task));
         // State is swapped as a whole immutable record, so the count, the result slots and the
         // done flag always change together.
-        var _localState = InterlockedState.Apply(ref _state, x =>
+        var localState = InterlockedState.Apply(ref _state, x =>
         {
             if (x is { Done: true })
             {
@@ -29,13 +29,13 @@ public sealed class DynamicTaskWhenAll<TResult>
             };
         });
 
-        if (_localState.Done)
+        if (localState.Done)
         {
             throw new InvalidOperationException("DynamicTaskWhenAll has already completed.");
         }
 
         // Taken from the state this call produced, so concurrent adds get distinct indexes.
-        var index = _localState.Results.Count - 1;
+        var index = localState.Results.Count - 1;
 
         AddIndex(task, index);
 
@@ -47,7 +47,7 @@ public sealed class DynamicTaskWhenAll<TResult>
 #pragma warning disable CA2007 // intentional. perform no synchronization.
                 var result = await task.ConfigureAwait(false);
 #pragma warning restore CA2007
-                var _localState = InterlockedState.Apply(ref _state, x =>
+                var localState = InterlockedState.Apply(ref _state, x =>
                 {
                     // The last pending task marks the set done; with tasks A, B added and A
                     // finishing first, Count goes 2 to 1, then B sets Done.
@@ -73,12 +73,12 @@ public sealed class DynamicTaskWhenAll<TResult>
                     };
                 });
 
-                CompleteIfDone(_localState);
+                CompleteIfDone(localState);
                 return;
             }
             catch (Exception ex)
             {
-                var _localState = InterlockedState.Apply(ref _state, x =>
+                var localState = InterlockedState.Apply(ref _state, x =>
                 {
                     if (x is { Done: false, Count: 1 })
                     {
@@ -102,23 +102,23 @@ public sealed class DynamicTaskWhenAll<TResult>
                     };
                 });
 
-                CompleteIfDone(_localState);
+                CompleteIfDone(localState);
                 return;
             }
         }
 
         // Only the call that observed Done runs this, so the task completes once.
-        void CompleteIfDone(State _localState)
+        void CompleteIfDone(State localState)
         {
-            if (!_localState.Done) return;
+            if (!localState.Done) return;
 
-            if (_localState.Exceptions.IsEmpty)
+            if (localState.Exceptions.IsEmpty)
             {
-                _taskCompletionSource.TrySetResult(_localState.Results);
+                _taskCompletionSource.TrySetResult(localState.Results);
             }
             else
             {
-                _taskCompletionSource.TrySetException(_localState.Exceptions);
+                _taskCompletionSource.TrySetException(localState.Exceptions);
             }
         }
     }
