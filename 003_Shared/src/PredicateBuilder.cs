@@ -50,9 +50,7 @@ public static class PredicateBuilder
         var invokedExpr = Expression.Invoke(right, left.Parameters);
         // Right is invoked with left's parameters, so both bodies share one lambda parameter.
         // OrElse short-circuits, so right is skipped when left is true.
-        var lambda = Expression.Lambda<Func<T, bool>>(Expression.OrElse(left.Body, invokedExpr), left.Parameters);
-
-        return lambda;
+        return Expression.Lambda<Func<T, bool>>(Expression.OrElse(left.Body, invokedExpr), left.Parameters);
     }
 
     /// <summary>
@@ -72,9 +70,7 @@ public static class PredicateBuilder
         // ReSharper disable once InvokeAsExtensionMethod
         var invokedExpr = Expression.Invoke(right, left.Parameters);
         // Same shape as Or, but with AndAlso. When left is false, right is never evaluated.
-        var lambda = Expression.Lambda<Func<T, bool>>(Expression.AndAlso(left.Body, invokedExpr), left.Parameters);
-        
-        return lambda;
+        return Expression.Lambda<Func<T, bool>>(Expression.AndAlso(left.Body, invokedExpr), left.Parameters);
     }
     
     /// <summary>

@@ -16,7 +16,7 @@ namespace Shared.Converters
             // culture and throws if it is invalid.
             return string.IsNullOrEmpty(value)
                 ? default
-                : TimeOnly.Parse(reader.GetString()!);
+                : TimeOnly.Parse(value);
         }
 
         /// <summary>

@@ -74,13 +74,13 @@ namespace Shared.Disposables
                 // ToList forces every DisposeAsync call to start before any is awaited, since
                 // Select is lazy. AsTask lets WhenAll take them, and each ValueTask is consumed
                 // only once.
-                var enumerator = context.Reverse()
+                var disposeTasks = context.Reverse()
                     .Select(disposable => disposable.DisposeAsync().AsTask())
                     .ToList();
 
                 // Waits for every item even if some fail; the await then rethrows the first
                 // exception.
-                await Task.WhenAll(enumerator)
+                await Task.WhenAll(disposeTasks)
                     .ConfigureAwait(false);
 
             }

@@ -9,15 +9,13 @@ namespace Shared.Disposables
 
         private sealed class AsyncDisposableWrapper(IDisposable disposable) : IAsyncDisposable
         {
-            private IDisposable mw = disposable;
-
             /// <summary>
             /// Runs Dispose synchronously. The returned ValueTask is already completed, or faulted
             /// if Dispose throws.
             /// </summary>
             public async ValueTask DisposeAsync()
             {
-                this.mw.Dispose();
+                disposable.Dispose();
             }
         }
     }

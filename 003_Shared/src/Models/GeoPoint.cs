@@ -33,18 +33,9 @@ namespace Shared.Models
         /// <summary>
         /// Both coordinates within EPS of 0, so a real point at 0,0 also counts as empty.
         /// </summary>
-        public bool IsEmpty()
-        {
-            double d = Lat;
-
-            if (d <= EPS && d >= -EPS)
-            {
-                d = Lng;
-                return d <= EPS && d >= -EPS;
-            }
-
-            return false;
-        }
+        public bool IsEmpty() =>
+            Lat <= EPS && Lat >= -EPS &&
+            Lng <= EPS && Lng >= -EPS;
 
         public bool IsSame(GeoPoint gp) =>
             Math.Abs(Lat - gp.Lat) < EPS &&
