@@ -61,7 +61,7 @@ public partial class OverlayWindow : Window
     private IOverlaysRepository overlaysRepository => Program.ServiceProvider.GetRequiredService<IOverlaysRepository>();
 
 
-    public SOverlayItem? Current { get; private set; } = null!;
+    public SOverlayItem? Current { get; private set; }
 
     public bool IsStartActive => timerForward.IsEnabled;
 
@@ -140,7 +140,7 @@ public partial class OverlayWindow : Window
         }
 
         Current = overlaysRepository.Load().Items.FirstOrDefault(p => p.ID == current.AttachedOverlayID);
-        string path = Path.Combine(config.VideoLocation, "overlays", current.AttachedOverlayID);
+        string path = Path.Combine(config.VideoLocation, Consts.OVERLAY_SUBDIR, current.AttachedOverlayID);
         if (!File.Exists(path) || Current is null)
         {
             logger.LogError("[{0}] Can't found overlay [{1}], skip & set transparent", current.ID,
