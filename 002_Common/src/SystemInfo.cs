@@ -9,7 +9,7 @@ namespace Common;
 
 public sealed class SystemInfo
 {
-    static string get()
+    static string computeFingerprint()
     {
         var hardware = new HardwareInfo();
         hardware.RefreshMotherboardList();
@@ -20,5 +20,5 @@ public sealed class SystemInfo
         return Convert.ToHexStringLower(SHA1.HashData(Encoding.UTF8.GetBytes(sys)));
     }
 
-    public readonly string DeviceFingerprint = get();
+    public readonly string DeviceFingerprint = computeFingerprint();
 }
