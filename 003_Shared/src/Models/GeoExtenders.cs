@@ -55,8 +55,7 @@ namespace Shared.Models
 
             // cosC is a haversine and must lie in [0,1]. Rounding outside that range would make
             // Sqrt or Asin return NaN, so it is clamped to the nearer end (antipodes give 1).
-            if (cosC < 0 || cosC > 1)
-                cosC = cosC < 0 ? 0 : 1;
+            cosC = Math.Clamp(cosC, 0, 1);
 
             // Central angle in radians. Example: cosC = 0.5 gives 2*asin(0.7071) = pi/2.
             double t = 2.0 * Math.Asin(Math.Sqrt(cosC));
